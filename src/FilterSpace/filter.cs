@@ -1,0 +1,65 @@
+namespace FilterSpace {
+	public class nCoreProcessor : System.IDisposable {
+		private unsafe filtersettings* fset;
+		private int x;
+		private int y;
+		private int w;
+		private int h;
+		private System.Threading.Semaphore sync;
+		private System.Threading.Semaphore upd;
+		private System.Threading.Thread thread;
+		
+		protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing){
+		}
+		public void Dispose(){ Dispose(true); System.GC.SuppressFinalize(this); }
+	}
+	public class ImageFilterBase {
+		/// <summary>
+		/// Replaces all children of fs with a fixed list of image fields. The old children are only
+		/// cleared, not disposed. The order of the tags is fixed by this method.
+		/// </summary>
+		public static unsafe void CreateImageSetting(xml_node fs, string pin_name, int Width, int Height, int Stride, int Packed, int Interleaved, int ChannelCount, int PixelSize, byte* Data){
+			if (fs != null 
+			){
+			    fs.children.Clear();
+				fs.children.Add(new xml_node(fs, "PinName", "", pin_name));
+			    int number = Width;
+			    fs.children.Add(new xml_node(fs, "Width", "", number.ToString()));
+				number = Height;
+			    fs.children.Add(new xml_node(fs, "Height", "", number.ToString()));
+				number = Stride;
+			    fs.children.Add(new xml_node(fs, "Stride", "", number.ToString()));
+				number = Packed;
+			    fs.children.Add(new xml_node(fs, "Packed", "", number.ToString()));
+				number = Interleaved;
+			    fs.children.Add(new xml_node(fs, "Interleaved", "", number.ToString()));
+				number = ChannelCount;
+			    fs.children.Add(new xml_node(fs, "ChannelCount", "", number.ToString()));
+				number = PixelSize;
+			    fs.children.Add(new xml_node(fs, "PixelSize", "", number.ToString()));
+			    // The pointer is truncated to 32 bits, so the Data value holds the full address
+			    // only when that address fits in an int.
+			    number = (int)Data;
+			    fs.children.Add(new xml_node(fs, "Data", "", number.ToString()));
+			    var empty = "";
+			    fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", empty, empty));
+			}
+		}
+	}
+
+	public class ImageFilter : ImageFilterBase {
+		/// <summary>
+		/// Metadata that the host reads. The version numbers are returned as plain integers.
+		/// </summary>
+		public static int GetAPIVersion(){ return 1020000; }
+		public static string GetFilterName(){ return "Hue / Saturation / Value"; }
+		public static string GetFilterGroupName(){ return "Lineáris szűrők"; }
+		public static int GetFilterVersion(){ return 1000000; }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public static bool CanLocalize(){ return true; }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public static unsafe bool FilterCore(filtersettings* f, int sx, int sy, int sw, int sh) {
+			return Module1.FilterCore(f, sx, sy, sw, sh, null);
+		}
+	}
+}
