@@ -45,6 +45,22 @@ namespace FilterSpace {
 			    fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", empty, empty));
 			}
 		}
+		/// <summary>
+		/// Copies the rectangle (x, y, w, h) of the source unchanged into Data from (0,0). Returns
+		/// false and copies nothing when the rectangle does not lie inside the image.
+		/// </summary>
+		public static unsafe bool ClipImage(filtersettings* f, int x, int y, int w, int h){
+			if (x < 0 || y < 0 || w < 0 || h < 0 || x + w > f->Width || y + h > f->Height) return false;
+			int row = 0;
+			if (0 < h){
+				do {
+					byte* source = (byte*)f->SourceData + (y + row) * f->SourceStride + x * 3;
+					System.Buffer.MemoryCopy(source, (byte*)f->Data + row * f->Stride, w * 3, w * 3);
+					row = row + 1;
+				} while (row < h);
+			}
+			return true;
+		}
 	}
 
 	public class ImageFilter : ImageFilterBase {
