@@ -290,10 +290,10 @@ namespace FilterTemplate {
 				if (SourceRect.X < 0 ){
 					SourceRect.X = 0;
 				}
-			    // The top end of the clamp is one pixel below SWidth - Width. For example, SWidth
-			    // 300 and Width 150 let X range from 0 to 149.
+			    // The top end of the clamp is SWidth - Width. For example, SWidth 300 and Width 150
+			    // let X range from 0 to 150.
 			    if (SourceRect.X >= SWidth - DestinationRect.Width){
-			        SourceRect.X = -1 - DestinationRect.Width + SWidth;
+			        SourceRect.X = SWidth - DestinationRect.Width;
 			    }
 			}
 			if (DestinationRect.Y == 0){
@@ -302,7 +302,7 @@ namespace FilterTemplate {
 					SourceRect.Y = 0;
 				}
 			    if (SourceRect.Y >= SHeight - DestinationRect.Height){
-			        SourceRect.Y = -1 - DestinationRect.Height + SHeight;
+			        SourceRect.Y = SHeight - DestinationRect.Height;
 			    }
 			}
 			RefreshPreview(false);
