@@ -22,6 +22,38 @@ public class xml_parser {
 		}
 	}
 	/// <summary>
+	/// Reads the elements that follow and adds them, nested as in the file, as children of node.
+	/// Each tag is read up to '&gt;' and the text after it up to the next '&lt;' becomes its value.
+	/// A declaration or a self-closing tag adds nothing, and reading stops where node itself is
+	/// closed.
+	/// </summary>
+	public static void read_xmltree_from_file(System.IO.StreamReader sr, xml_node node){
+		if (sr == null || node == null) return;
+		xml_node current = node;
+		string value = "";
+		read_value(sr, ref value);
+		if (sr.Peek() < 0) return;
+		do {
+			string xml_tag = "";
+			do {
+				xml_tag += (char)sr.Read();
+			} while (xml_tag[xml_tag.Length-1] != '>' && sr.Peek() >= 0);
+			string name = "";
+			string attributes = "";
+			int tagType = interpret_tag(ref xml_tag, ref name, ref attributes);
+			read_value(sr, ref value);
+			if (tagType == 1){
+				var child = new xml_node(current, name, attributes, value);
+				current.children.Add(child);
+				current = child;
+			}
+			if (tagType == 2){
+				if (current == node) return;
+				current = current.parent;
+			}
+		} while (sr.Peek() >= 0);
+	}
+	/// <summary>
 	/// Strips the angle brackets and the '?' or '/' markers. The return value is 0 for a
 	/// self-closing or declaration tag, 2 for a closing tag, and 1 for an opening tag. Throws on an
 	/// empty tag.
