@@ -2,20 +2,28 @@ using Xunit;
 
 public class FilterCoreTests {
 	/// <summary>
+	/// Settings on a 24-bit B, G, R source of the given size, with the given parameters.
+	/// </summary>
+	public static unsafe filtersettings Settings(byte* source, int width, int height, int[] param){
+		var fs = new filtersettings();
+		fs.Width = width;
+		fs.Height = height;
+		fs.SourceData = (System.IntPtr)source;
+		fs.SourceStride = width * 3;
+		for (int i = 0; i < 3; i++) fs.ParamData[i] = param[i];
+		return fs;
+	}
+
+	/// <summary>
 	/// Runs ImageFilter.FilterCore, or ClipImage when clip is set, on a 24-bit B, G, R source of
 	/// the given width, and returns what it returned; data starts filled with 0xEE.
 	/// </summary>
 	public static unsafe bool Run(byte[] source, int width, int[] param, int sx, int sy, int sw, int sh, byte[] data, int stride, bool clip = false){
 		for (int i = 0; i < data.Length; i++) data[i] = 0xEE;
 		fixed (byte* s = source) fixed (byte* d = data){
-			var fs = new filtersettings();
-			fs.Width = width;
-			fs.Height = source.Length / (width * 3);
-			fs.SourceData = (System.IntPtr)s;
-			fs.SourceStride = width * 3;
+			var fs = Settings(s, width, source.Length / (width * 3), param);
 			fs.Data = (System.IntPtr)d;
 			fs.Stride = stride;
-			for (int i = 0; i < 3; i++) fs.ParamData[i] = param[i];
 			if (clip) return FilterSpace.ImageFilterBase.ClipImage(&fs, sx, sy, sw, sh);
 			return FilterSpace.ImageFilter.FilterCore(&fs, sx, sy, sw, sh);
 		}
@@ -73,8 +81,9 @@ public class FilterCoreTests {
 	[InlineData(0, 0, -1, 1)]
 	public void RectangleOutsideTheImageWritesNothing(int x, int y, int w, int h){
 		var data = new byte[Image.Length];
-		Assert.False(Run(Image, 3, new[] { 180, 500, 500 }, x, y, w, h, data, 9));
-		Assert.False(Run(Image, 3, new[] { 180, 500, 500 }, x, y, w, h, data, 9, true));
-		Assert.All(data, d => Assert.Equal(0xEE, d));
+		foreach (bool clip in new[] { false, true }){
+			Assert.False(Run(Image, 3, new[] { 180, 500, 500 }, x, y, w, h, data, 9, clip));
+			Assert.All(data, d => Assert.Equal(0xEE, d));
+		}
 	}
 }

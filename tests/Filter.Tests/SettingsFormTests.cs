@@ -17,21 +17,6 @@ public class SettingsFormTests {
 		return image;
 	}
 
-	/// <summary>
-	/// Settings on that image with saturation 0.
-	/// </summary>
-	static unsafe filtersettings Settings(byte* image, int width, int height){
-		var fs = new filtersettings();
-		fs.Width = width;
-		fs.Height = height;
-		fs.SourceData = (System.IntPtr)image;
-		fs.SourceStride = width * 3;
-		fs.ParamData[0] = 180;
-		fs.ParamData[1] = 0;
-		fs.ParamData[2] = 500;
-		return fs;
-	}
-
 	static void Raise(System.Windows.Forms.Control control, string on, System.EventArgs e){
 		control.GetType().GetMethod(on, Hidden).Invoke(control, new object[] { e });
 	}
@@ -40,7 +25,7 @@ public class SettingsFormTests {
 	public unsafe void PreviewShowsTheFilteredImageAndTheButtonsSetFilterCancelled(){
 		var image = MakeImage(4, 3);
 		fixed (byte* s = image){
-			var fs = Settings(s, 4, 3);
+			var fs = FilterCoreTests.Settings(s, 4, 3, new[] { 180, 0, 500 });
 			using (var form = new FilterTemplate.SettingsForm(&fs)){
 				Assert.Equal(System.Drawing.Color.FromArgb(200, 200, 200).ToArgb(), form.PreviewBitmap.GetPixel(3, 2).ToArgb());
 				var saturation = (System.Windows.Forms.ScrollBar)form.Controls["SaturationScrollBar"];
@@ -65,7 +50,7 @@ public class SettingsFormTests {
 	public unsafe void DraggingPansToTheLastColumnAndRowUnfiltered(){
 		var image = MakeImage(400, 300);
 		fixed (byte* s = image){
-			var fs = Settings(s, 400, 300);
+			var fs = FilterCoreTests.Settings(s, 400, 300, new[] { 180, 0, 500 });
 			using (var form = new FilterTemplate.SettingsForm(&fs)){
 				var preview = form.Controls["Preview"];
 				var left = System.Windows.Forms.MouseButtons.Left;
