@@ -37,10 +37,9 @@ namespace FilterSpace {
 			    fs.children.Add(new xml_node(fs, "ChannelCount", "", number.ToString()));
 				number = PixelSize;
 			    fs.children.Add(new xml_node(fs, "PixelSize", "", number.ToString()));
-			    // The pointer is truncated to 32 bits, so the Data value holds the full address
-			    // only when that address fits in an int.
-			    number = (int)Data;
-			    fs.children.Add(new xml_node(fs, "Data", "", number.ToString()));
+			    // The address is written whole, as a 64-bit number.
+			    long address = (long)Data;
+			    fs.children.Add(new xml_node(fs, "Data", "", address.ToString()));
 			    var empty = "";
 			    fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", empty, empty));
 			}

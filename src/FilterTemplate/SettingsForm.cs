@@ -74,13 +74,13 @@ namespace FilterTemplate {
 			        offsetY = 0;
 			    }
 				DestinationRect.Y = offsetY;
-			    if (DestinationRect.X!=0){
+			    if (SWidth < Preview.ClientSize.Width){
 			        destWidth = SWidth;
 			    }else{
 			        destWidth = Preview.ClientSize.Width;
 			    }
 				DestinationRect.Width = destWidth;
-			    if (DestinationRect.Y!=0){
+			    if (SHeight < Preview.ClientSize.Height){
 			        destHeight = SHeight;
 			    }else{
 			        destHeight = Preview.ClientSize.Height;
@@ -346,6 +346,7 @@ namespace FilterTemplate {
 	    protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing){
 	    	if (disposing){
 	    		try {
+	    			if (PreviewBitmap!=null) PreviewBitmap.Dispose();
 	    			DisposeComponents();
 	    			return;
 	    		} finally {

@@ -24,6 +24,7 @@ public class SettingsFormTests {
 	[Fact]
 	public unsafe void PreviewShowsTheFilteredImageAndTheButtonsSetFilterCancelled(){
 		var image = MakeImage(4, 3);
+		var box = System.Drawing.Size.Empty;
 		fixed (byte* s = image){
 			var fs = FilterCoreTests.Settings(s, 4, 3, new[] { 180, 0, 500 });
 			using (var form = new FilterTemplate.SettingsForm(&fs)){
@@ -39,9 +40,19 @@ public class SettingsFormTests {
 				Assert.False(form.FilterCancelled);
 			}
 			using (var form = new FilterTemplate.SettingsForm(&fs)){
+				box = form.Controls["Preview"].ClientSize;
 				form.Show();
 				((System.Windows.Forms.Button)form.Controls["ButtonCancel"]).PerformClick();
 				Assert.True(form.FilterCancelled);
+			}
+		}
+		// An image one pixel smaller than the box, so its centring offset is 0, is shown whole.
+		image = MakeImage(box.Width - 1, box.Height - 1);
+		fixed (byte* s = image){
+			var fs = FilterCoreTests.Settings(s, box.Width - 1, box.Height - 1, new[] { 180, 0, 500 });
+			using (var form = new FilterTemplate.SettingsForm(&fs)){
+				Assert.Equal(new System.Drawing.Rectangle(0, 0, box.Width - 1, box.Height - 1), form.DestinationRect);
+				Assert.Equal(System.Drawing.Color.FromArgb(200, 200, 200).ToArgb(), form.PreviewBitmap.GetPixel(box.Width - 2, box.Height - 2).ToArgb());
 			}
 		}
 	}

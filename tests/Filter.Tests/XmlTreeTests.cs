@@ -33,7 +33,7 @@ public class XmlTreeTests {
 		settings.XmlAddTag("Image");
 		xml_node image = null;
 		Assert.True(settings.XmlGetChildByName(ref image, "IMAGE"));
-		FilterSpace.ImageFilterBase.CreateImageSetting(image, "Output", 640, 480, 1920, 1, 1, 3, 3, null);
+		FilterSpace.ImageFilterBase.CreateImageSetting(image, "Output", 640, 480, 1920, 1, 1, 3, 3, (byte*)0x123456789);
 		image.XmlRemoveChildByName("ChannelsBitAllocation");
 		settings.XmlSetChildValueByName("Hue", "300", false);
 		settings.XmlSetChildValueByName("Hue", "120", true);
@@ -51,6 +51,7 @@ public class XmlTreeTests {
 		Assert.Equal("300", read.children[0].children[1].value);
 		Assert.Equal("750", read.children[0].children[2].value);
 		Assert.Equal(9, read.children[0].children[0].children.Count);
+		Assert.Equal("4886718345", read.children[0].children[0].children[8].value);
 		Assert.Equal("<Width>640</Width>" + System.Environment.NewLine, Write(settings.children[0].children[1]));
 		var image = new xml_node(null, "Image", "", "");
 		image.XmlSetChildValueByName("PinName", "Output", false);
