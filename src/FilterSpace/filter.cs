@@ -74,7 +74,7 @@ namespace FilterSpace {
 		public static bool CanLocalize(){ return true; }
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public static unsafe bool FilterCore(filtersettings* f, int sx, int sy, int sw, int sh) {
-			return Module1.FilterCore(f, sx, sy, sw, sh, null);
+			return HsvFilter.FilterCore(f, sx, sy, sw, sh, null);
 		}
 	}
 }

@@ -253,7 +253,7 @@ namespace FilterTemplate {
 		    FilterSetting->Stride = bitmapData.Stride;
 		    FilterSetting->Data = bitmapData.Scan0;
 			if (applyfilter){
-				Module1.FilterCore(FilterSetting, SourceRect.X, SourceRect.Y, SourceRect.Width, SourceRect.Height, null);
+				HsvFilter.FilterCore(FilterSetting, SourceRect.X, SourceRect.Y, SourceRect.Width, SourceRect.Height, null);
 			}else{
 				FilterSpace.ImageFilterBase.ClipImage(FilterSetting, SourceRect.X, SourceRect.Y, SourceRect.Width, SourceRect.Height);
 			}
