@@ -23,25 +23,16 @@ namespace FilterSpace {
 			){
 			    fs.children.Clear();
 				fs.children.Add(new xml_node(fs, "PinName", "", pin_name));
-			    int number = Width;
-			    fs.children.Add(new xml_node(fs, "Width", "", number.ToString()));
-				number = Height;
-			    fs.children.Add(new xml_node(fs, "Height", "", number.ToString()));
-				number = Stride;
-			    fs.children.Add(new xml_node(fs, "Stride", "", number.ToString()));
-				number = Packed;
-			    fs.children.Add(new xml_node(fs, "Packed", "", number.ToString()));
-				number = Interleaved;
-			    fs.children.Add(new xml_node(fs, "Interleaved", "", number.ToString()));
-				number = ChannelCount;
-			    fs.children.Add(new xml_node(fs, "ChannelCount", "", number.ToString()));
-				number = PixelSize;
-			    fs.children.Add(new xml_node(fs, "PixelSize", "", number.ToString()));
+			    fs.children.Add(new xml_node(fs, "Width", "", Width.ToString()));
+			    fs.children.Add(new xml_node(fs, "Height", "", Height.ToString()));
+			    fs.children.Add(new xml_node(fs, "Stride", "", Stride.ToString()));
+			    fs.children.Add(new xml_node(fs, "Packed", "", Packed.ToString()));
+			    fs.children.Add(new xml_node(fs, "Interleaved", "", Interleaved.ToString()));
+			    fs.children.Add(new xml_node(fs, "ChannelCount", "", ChannelCount.ToString()));
+			    fs.children.Add(new xml_node(fs, "PixelSize", "", PixelSize.ToString()));
 			    // The address is written whole, as a 64-bit number.
-			    long address = (long)Data;
-			    fs.children.Add(new xml_node(fs, "Data", "", address.ToString()));
-			    var empty = "";
-			    fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", empty, empty));
+			    fs.children.Add(new xml_node(fs, "Data", "", ((long)Data).ToString()));
+			    fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", "", ""));
 			}
 		}
 		/// <summary>
