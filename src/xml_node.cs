@@ -53,8 +53,7 @@ public class xml_node : System.IDisposable {
 		return true;
 	}
 	public unsafe void XmlSetIntValue(int* ivalue){
-		var current = *ivalue;
-		value = current.ToString();
+		value = (*ivalue).ToString();
 	}
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public unsafe bool XmlGetIntPtrValue(System.IntPtr* ip){
@@ -69,8 +68,7 @@ public class xml_node : System.IDisposable {
 	public unsafe void XmlSetIntPtrValue(System.IntPtr ip){
 		// ToInt32 throws OverflowException in a 64-bit process when the handle does not fit in 32
 		// bits.
-		var current = ip.ToInt32();
-		value = current.ToString();
+		value = ip.ToInt32().ToString();
 	}
 	public void XmlAddTag(string tag){
 		string empty = "";
@@ -132,21 +130,18 @@ public class xml_node : System.IDisposable {
 	public void XmlSetChildValueByName(string tag, int value,  [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool keepprevious){
 		int i = 0;
 		if (0 >= children.Count){
-			var number = value;
-			children.Add(new xml_node(this, tag, "", number.ToString()));
+			children.Add(new xml_node(this, tag, "", value.ToString()));
 			return;
 		}
 		do {
 			if (children[i].name.ToUpper()==tag.ToUpper()){
 				if (keepprevious) return;
-				var number = value;
-				children[i].value = number.ToString();
+				children[i].value = value.ToString();
 				return;
 			}
 			i = i + 1;
 		} while (i < children.Count);
-		var appended = value;
-		children.Add(new xml_node(this, tag, "", appended.ToString()));
+		children.Add(new xml_node(this, tag, "", value.ToString()));
 	}
 	/// <summary>
 	/// Same as the keepprevious overload with keepprevious false: a matching child is always
@@ -155,20 +150,17 @@ public class xml_node : System.IDisposable {
 	public void XmlSetChildValueByName(string tag, int value){
 		int i = 0;
 		if (0 >= children.Count){
-			var number = value;
-			children.Add(new xml_node(this, tag, "", number.ToString()));
+			children.Add(new xml_node(this, tag, "", value.ToString()));
 			return;
 		}
 		do {
 			if (children[i].name.ToUpper()==tag.ToUpper()){
-				var number = value;
-				children[i].value = number.ToString();
+				children[i].value = value.ToString();
 				return;
 			}
 			i = i + 1;
 		} while (i < children.Count);
-		var appended = value;
-		children.Add(new xml_node(this, tag, "", appended.ToString()));
+		children.Add(new xml_node(this, tag, "", value.ToString()));
 	}
 	/// <summary>
 	/// Estimates the size as two bytes per character of name, attributes and value, plus 16 per
