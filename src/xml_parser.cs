@@ -65,14 +65,13 @@ public class xml_parser {
 		if (xml_tag[0]=='/') { xml_tag=xml_tag.Substring(1);  tagType=2; }
 		if (xml_tag[xml_tag.Length-1]=='>') xml_tag=xml_tag.Substring(0, xml_tag.Length - 1);
 		if (xml_tag[xml_tag.Length-1]=='?' || xml_tag[xml_tag.Length-1]=='/') { xml_tag=xml_tag.Substring(0, xml_tag.Length - 1);  tagType=0; }
-		string tag = xml_tag;
-		name=tag;
+		name=xml_tag;
 		string temp="";
 		int i=0;
 		// The name is the text up to the first space that follows a non-space character, and the
 		// rest of the tag becomes attributes. Spaces are dropped from temp, so name never keeps
 		// leading blanks.
-		if (0 < tag.Length){
+		if (0 < name.Length){
 			do {
 				if (name[i]!=' ') temp += name[i];
 				if (name[i]==' ' && temp.Length!=0){
@@ -94,10 +93,10 @@ public class xml_parser {
 		do {
 			char c =(char)xml.Read();
 			switch (c){
-				case (char)(60): return;
-				case (char)(9): continue;
-				case (char)(10): continue;
-				case (char)(13): continue;
+				case '<': return;
+				case '\t': continue;
+				case '\n': continue;
+				case '\r': continue;
 				default: 
 					value += c;
 				continue;
