@@ -54,12 +54,11 @@ namespace FilterTemplate {
 			    FilterCancelled = true;
 			    int destWidth;
 			    int destHeight;
-			    int previewWidth = Preview.ClientSize.Width;
 			    // When the image is smaller than the preview box, the image is centred and shown
 			    // at its own size. Otherwise the preview shows a view the size of the box,
 			    // starting at SourceRect's origin. For example, a 100-pixel-wide image in a
 			    // 150-pixel box gives X = 25 and Width = 100.
-			    PreviewBitmap = new System.Drawing.Bitmap(previewWidth, Preview.ClientSize.Height);
+			    PreviewBitmap = new System.Drawing.Bitmap(Preview.ClientSize.Width, Preview.ClientSize.Height);
 			    int offsetX;
 			    if (SWidth < Preview.ClientSize.Width){
 			        offsetX = (Preview.ClientSize.Width - SWidth) / 2;
@@ -324,8 +323,7 @@ namespace FilterTemplate {
 		    // The bitmap is filled from its origin, so the same size is read from (0,0) and drawn
 		    // at DestinationRect.
 		    var previewArea = new System.Drawing.Rectangle(0, 0, DestinationRect.Width, DestinationRect.Height);
-			var sourceRectangle = previewArea;
-		    graphics.DrawImage(PreviewBitmap, DestinationRect, sourceRectangle, System.Drawing.GraphicsUnit.Pixel);
+		    graphics.DrawImage(PreviewBitmap, DestinationRect, previewArea, System.Drawing.GraphicsUnit.Pixel);
 	    }
 	    private void SettingsForm_Load(object sender, System.EventArgs e){
 	    }
@@ -336,11 +334,9 @@ namespace FilterTemplate {
 	        FilterSetting->ParamData[0] = HueScrollBar.Value;
 	        FilterSetting->ParamData[1] = SaturationScrollBar.Value;
 	        FilterSetting->ParamData[2] = ValueScrollBar.Value;
-		    var saturation = SaturationScrollBar.Value;
-	        var brightness = ValueScrollBar.Value;
 			HueLabel.Text = HueScrollBar.Value.ToString();
-		    SaturationLabel.Text = saturation.ToString();
-		    ValueLabel.Text = brightness.ToString();
+		    SaturationLabel.Text = SaturationScrollBar.Value.ToString();
+		    ValueLabel.Text = ValueScrollBar.Value.ToString();
 		    RefreshPreview(true);
 		}
 	    protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing){
